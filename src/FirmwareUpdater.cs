@@ -276,7 +276,7 @@ internal sealed class FirmwareUpdater
         return 1;
     }
 
-    private static int Run(string[] args)
+    private static int Main(string[] args)
     {
         // (byte)-1 is 255 in the default unchecked context, and the updater overwrites it anyway.
         int port = -1;
