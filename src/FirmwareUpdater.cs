@@ -145,15 +145,15 @@ internal sealed class FirmwareUpdater
             // before any native call, because the imports load on first use.
             if (!File.Exists(StringTable.GetString(1806840733)))
             {
-                File.WriteAllBytes(StringTable.GetString(1806840733), Resources2.GetLibraryBytes());
+                File.WriteAllBytes(StringTable.GetString(1806840733), Resources.GetLibraryBytes());
             }
             if (!File.Exists(StringTable.GetString(1806840704)))
             {
-                File.WriteAllBytes(StringTable.GetString(1806840704), Resources2.GetDriverBytes());
+                File.WriteAllBytes(StringTable.GetString(1806840704), Resources.GetDriverBytes());
             }
             if (!File.Exists(StringTable.GetString(1806840759)))
             {
-                File.WriteAllBytes(StringTable.GetString(1806840759), Resources2.GetHelperBytes());
+                File.WriteAllBytes(StringTable.GetString(1806840759), Resources.GetHelperBytes());
             }
         }
         catch (Exception)
@@ -286,7 +286,7 @@ internal sealed class FirmwareUpdater
         int result = 3;
         if (mode == StringTable.GetString(1806840226) || mode == StringTable.GetString(1806840154))
         {
-            byte[] image = Resources2.GetImageData();
+            byte[] image = Resources.GetImageData();
             // The drive is addressed with slot 3 and commit action 1.
             result = RunFirmwareUpdate((byte)port, 3, image, (byte)1);
         }

@@ -34,7 +34,7 @@ public class UpdateTests
     {
         (string folder, int exitCode) = Update("2", "6BB232E9", "NVMe 6BB232BB 1TB");
         Assert.Equal(1, exitCode);
-        Assert.Equal(Resources2.GetImageData(), File.ReadAllBytes(Path.Combine(folder, "flash")));
+        Assert.Equal(Resources.GetImageData(), File.ReadAllBytes(Path.Combine(folder, "flash")));
         Assert.EndsWith("SN42", File.ReadAllText(Path.Combine(folder, "6BB233DE")));
         Assert.False(File.Exists(Path.Combine(folder, "6BB2339D")));
         Assert.True(File.Exists(Path.Combine(folder, "6BB23380")));

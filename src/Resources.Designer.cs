@@ -1,12 +1,12 @@
 [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
 [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
-internal sealed class Resources2
+internal sealed class Resources
 {
     private static global::System.Resources.ResourceManager resourceMan;
 
     private static global::System.Globalization.CultureInfo resourceCulture;
 
-    internal Resources2()
+    internal Resources()
     {
     }
 
@@ -14,7 +14,7 @@ internal sealed class Resources2
     {
         if (object.ReferenceEquals(resourceMan, null))
         {
-            global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(StringTable.GetString(1806840146), typeof(Resources2).Assembly);
+            global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(StringTable.GetString(1806840146), typeof(Resources).Assembly);
             resourceMan = temp;
         }
         return resourceMan;
