@@ -1,7 +1,9 @@
+using System.Runtime.InteropServices;
+
 /// <summary>
 /// Pack = 1 leaves no padding before VendorId, so this is 12 bytes.
 /// </summary>
-[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, Pack = 1)]
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
 public struct ControllerInfo
 {
     public byte ProfileId;

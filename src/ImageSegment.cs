@@ -1,7 +1,9 @@
+using System.Runtime.InteropServices;
+
 /// <summary>
 /// Pack = 1 gives 4 + 4 + 7 + 273 = 288 bytes.
 /// </summary>
-[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, Pack = 1)]
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
 public struct ImageSegment
 {
     public uint BlockOffset;
@@ -16,6 +18,6 @@ public struct ImageSegment
     /// <summary>
     /// Payload is marshaled as exactly 273 inline bytes.
     /// </summary>
-    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 273)]
+    [MarshalAs(UnmanagedType.ByValArray, SizeConst = 273)]
     public byte[] Payload;
 }
