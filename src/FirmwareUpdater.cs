@@ -49,10 +49,6 @@ internal sealed class FirmwareUpdater
     [DllImport("pcie_dll.dll", EntryPoint = "Handshake_5008", CallingConvention = CallingConvention.Cdecl)]
     public static extern int Handshake_5008(byte port, int slot, byte option1, byte option2, int value);
 
-    public FirmwareUpdater()
-    {
-    }
-
     public static int Acknowledge(string message)
     {
         return 0;
@@ -86,9 +82,9 @@ internal sealed class FirmwareUpdater
             }
             for (int position = 0; position < 512; position += 4)
             {
-                long start = (long)offset + position;
+                long start = offset + position;
                 // Bytes are packed little-endian, so 01 02 03 04 becomes 0x04030201.
-                uint word = ((uint)data[start + 3L] << 24) + ((uint)data[start + 2L] << 16) + ((uint)data[start + 1L] << 8) + data[start];
+                uint word = ((uint)data[start + 3] << 24) + ((uint)data[start + 2] << 16) + ((uint)data[start + 1] << 8) + data[start];
                 words[position / 4] = word;
             }
             // Each block's result seeds the next, chaining the CRC across blocks.
@@ -256,7 +252,7 @@ internal sealed class FirmwareUpdater
         // The counter is reset so the commit gets its own three tries.
         attempts = 0;
         // The image is committed to firmware slot 0 with the caller's commit action.
-        while (Firmware_Commit(port, slot, (byte)0, commitAction) != 0)
+        while (Firmware_Commit(port, slot, 0, commitAction) != 0)
         {
             Acknowledge(StringTable.GetString(1806840304));
             attempts++;
@@ -288,7 +284,7 @@ internal sealed class FirmwareUpdater
         {
             byte[] image = Resources.GetImageData();
             // The drive is addressed with slot 3 and commit action 1.
-            result = RunFirmwareUpdate((byte)port, 3, image, (byte)1);
+            result = RunFirmwareUpdate((byte)port, 3, image, 1);
         }
         try
         {
